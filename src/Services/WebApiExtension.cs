@@ -13,7 +13,7 @@ namespace InmateRoster.Services
     {
         protected Uri GetUri(string controller)
         {
-            Uri baseUri = new Uri(string.Format("{0}{1}", "https://www.rosterservice.example/InmateRosterWebSvc/InmateRoster/", controller));
+            Uri baseUri = new Uri(string.Format("{0}{1}", Constants.ServiceSettings.ServiceBaseUrl, controller));
             return baseUri;
         }
 

@@ -122,7 +122,7 @@ namespace InmateRoster.ViewModels
             try
             {
                 CustomerDetail cd = new CustomerData().getCustomerDetail();
-                var location = new Location(Convert.ToDouble(cd.Latitude), Convert.ToDouble(cd.Longitude));
+                var location = new Xamarin.Essentials.Location(Convert.ToDouble(cd.Latitude), Convert.ToDouble(cd.Longitude));
                 // Driving mode asks the map app to give directions to the jail, not just show a
                 // pin.
                 var options = new MapLaunchOptions { NavigationMode = NavigationMode.Driving, Name = cd.CustomerName };

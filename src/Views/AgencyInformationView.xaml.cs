@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using InmateRoster.Abstraction;
 using FFImageLoading.Forms;
 using InmateRoster.ViewModels;
-using InmateRoster.Services.Interfaces;
 using InmateRoster.Constants;
 
 namespace InmateRoster.Views

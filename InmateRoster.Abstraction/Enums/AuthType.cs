@@ -1,0 +1,9 @@
+namespace InmateRoster.Abstraction.Enums
+{
+    public enum AuthType
+    {
+        AdminLogin,
+        AgencyLogin,
+        NoLogin
+    }
+}

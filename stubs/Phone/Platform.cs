@@ -164,7 +164,8 @@ namespace Phone
             {
                 case Label label:
                     var length = (label.Text ?? label.FormattedText?.ToString() ?? string.Empty).Length * 8.0;
-                    return new SizeRequest(new Size(Math.Min(length, width), 20 * Math.Max(1, Math.Ceiling(length / width))));
+                    var lines = length == 0 || width <= 0 ? 1 : Math.Ceiling(length / width);
+                    return new SizeRequest(new Size(Math.Min(length, width), 20 * lines));
                 case Image image:
                     return new SizeRequest(image.Source == null ? Size.Zero : new Size(50, 50));
                 case CachedImage cached:

@@ -273,24 +273,29 @@ namespace Phone
 
         static string Texts(Element element)
         {
-            var lines = new List<string>();
-            var inner = new List<Action>();
-            if (element is View view && view.GestureRecognizers.Count > 0)
+            var texts = new List<string>();
+            Collect(element, texts);
+            return string.Join(" | ", texts);
+        }
+
+        static void Collect(Element element, List<string> texts)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
             {
-                lines.Add(Describe(element));
-                if (element is ILayoutController layout)
+                return;
+            }
+            var text = Describe(element);
+            if (text != null)
+            {
+                texts.Add(text);
+            }
+            if (element is ILayoutController layout)
+            {
+                foreach (var child in layout.Children)
                 {
-                    foreach (var child in layout.Children)
-                    {
-                        Walk(child, lines, inner);
-                    }
+                    Collect(child, texts);
                 }
             }
-            else
-            {
-                Walk(element, lines, inner);
-            }
-            return string.Join(" | ", lines.Where(l => l != null).Select(l => l.StartsWith("[") && l.Contains("] ") ? l.Substring(l.IndexOf("] ") + 2) : l));
         }
 
         static string Describe(Element element)

@@ -14,7 +14,7 @@ using Microsoft.AspNetCore.Http;
 
 var dataFile = Path.GetFullPath(args[0]);
 var data = new RosterData(dataFile);
-var app = WebApplication.CreateBuilder(args).Build();
+var app = WebApplication.CreateBuilder(args.Skip(1).ToArray()).Build();
 var api = app.MapGroup("/InmateRosterWebSvc/InmateRoster");
 
 api.MapPost("/GetMobileList", (Location loc) =>

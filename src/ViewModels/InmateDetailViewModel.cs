@@ -130,8 +130,10 @@ namespace InmateRoster.ViewModels
                                 var gr = await WebApi.GetPhoto(InmateDetail.ImageID);
                                 if (gr != null)
                                 {
-                                    InmateDetail.ImageBlob = gr.ImageBlob;
+                                    // Stored before it is shown, so a cache read of the other
+                                    // downloads cannot clear the photo after it is set.
                                     new InmateDetailData().UpsertInmatePhoto(gr);
+                                    InmateDetail.ImageBlob = gr.ImageBlob;
                                 }
                             }
                             catch (Exception)

@@ -344,22 +344,11 @@ namespace Phone
             {
                 yield return found;
             }
-            if (element is Page page && page is ContentPage content && content.Content != null)
+            foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                element = content.Content;
-                if (element is T inner)
+                foreach (var descendant in Find<T>(child))
                 {
-                    yield return inner;
-                }
-            }
-            if (element is ILayoutController layout)
-            {
-                foreach (var child in layout.Children)
-                {
-                    foreach (var descendant in Find<T>(child))
-                    {
-                        yield return descendant;
-                    }
+                    yield return descendant;
                 }
             }
         }

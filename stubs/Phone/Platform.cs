@@ -15,8 +15,6 @@ using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-[assembly: Dependency(typeof(Phone.SystemResources))]
-
 namespace Phone
 {
     public static class MainThread

@@ -38,6 +38,7 @@ namespace InmateRoster.Views
             // Subscribe before InitialiseDetailData so the handler is registered if the view model
             // sends "InitialiseDetailCardData" from inside that call.
             MessagingCenter.Instance.Subscribe<InmateDetailViewModel>(this, "InitialiseDetailCardData", InitialiseDetailCardData);
+            inmateDetailViewModel.PropertyChanged += InmateDetailViewModel_PropertyChanged;
             inmateDetailViewModel.InitialiseDetailData();
         }
 
@@ -153,9 +154,9 @@ namespace InmateRoster.Views
                     }
 
                     // The handler removes its own subscription after a successful run. Next,
-                    // Previous and the constructor subscribe again before each load. If an
-                    // exception is thrown, this line is skipped and the subscription stays in
-                    // place.
+                    // Previous, the constructor and a pull (when IsBusy turns true) subscribe
+                    // again before each load. If an exception is thrown, this line is skipped
+                    // and the subscription stays in place.
                     MessagingCenter.Instance.Unsubscribe<InmateDetailViewModel>(this, "InitialiseDetailCardData");
                 }
                 catch(Exception error)
@@ -163,6 +164,15 @@ namespace InmateRoster.Views
                     DisplayAlert("Error", error.Message, "OK");
                 }
             });
+        }
+
+        // Pull to refresh sets IsBusy before it loads again: subscribe then so detail cards will be populated again
+        private void InmateDetailViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(InmateDetailViewModel.IsBusy) && inmateDetailViewModel.IsBusy)
+            {
+                MessagingCenter.Instance.Subscribe<InmateDetailViewModel>(this, "InitialiseDetailCardData", InitialiseDetailCardData);
+            }
         }
 
         //Go to Next Inmate

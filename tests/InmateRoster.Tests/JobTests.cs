@@ -131,7 +131,10 @@ namespace InmateRoster.Tests
             Assert.Contains("Adams, Zoe", phone.Tap("ic_next.png"));
             Assert.Contains("Brown, Al", phone.Tap("ic_previous.png"));
             Assert.Equal(1, _Service.Requests("GetChargesByInmateID/1"));
-            Assert.Contains(" >>Forgery", phone.Send("pull"));
+            _Service.Edit(data => data.Replace("[ \"Forgery\" ]", "[ \"Forgery\", \"Fraud\" ]"));
+            var pulled = phone.Send("pull");
+            Assert.Contains("Charges(2)", pulled);
+            Assert.Contains(" >>Fraud", pulled);
             Assert.Equal(2, _Service.Requests("GetChargesByInmateID/2"));
 
             var picture = phone.Send("tap 1");

@@ -32,9 +32,9 @@ namespace InmateRoster
             else
             {
                 // The stored agency is matched against Customers.MobileUserName, and that record's
-                // name is copied into Settings.
+                // name is copied into Settings; with no such record the stored name stays.
                 var customer = DBAccess.Instance.GetRecords<Customers>(c => c.MobileUserName == Settings.SelectedAgency).FirstOrDefault();
-                Settings.SelectedAgencyName = customer.CustomerName;
+                Settings.SelectedAgencyName = customer?.CustomerName ?? Settings.SelectedAgencyName;
                 MainPage = new MasterDetailPageView();
             }
         }

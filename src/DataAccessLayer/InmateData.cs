@@ -73,7 +73,7 @@ namespace InmateRoster.DataAccessLayer
 
         public String GetAgencyName()
         {
-            return DBAccess.Instance.GetRecords<Customers>(c => c.MobileUserName == Helpers.Settings.SelectedAgency).FirstOrDefault().CustomerName;
+            return DBAccess.Instance.GetRecords<Customers>(c => c.MobileUserName == Helpers.Settings.SelectedAgency).FirstOrDefault()?.CustomerName ?? Helpers.Settings.SelectedAgencyName;
         }
 
         public void UpsertPhoto(List<InmatePhoto> inmatePhotos)

@@ -140,6 +140,7 @@ namespace InmateRoster.ViewModels
 
                             AgencyName = inmateData.GetAgencyName();
                             InmateList = inmateData.GetAll(PageType);
+                            _UnFilteredInmateList = InmateList;
                             SetPageTitle();
                         }
                     }
@@ -165,51 +166,60 @@ namespace InmateRoster.ViewModels
 
             var inmateData = new InmateData();
 
-            if (DoIHaveInternet())
+            try
             {
-                var lastUploaddate = await WebApi.GetLastUploadDate();
-                switch (PageType)
+                if (DoIHaveInternet())
                 {
-                    case ePageType.Current:
-                        if (Settings.LastLocalUpdateDate_Current != lastUploaddate)
-                        {
+                    var lastUploaddate = await WebApi.GetLastUploadDate();
+                    switch (PageType)
+                    {
+                        case ePageType.Current:
+                            if (Settings.LastLocalUpdateDate_Current != lastUploaddate)
+                            {
+                                inmateData.UpsertInmate(await WebApi.GetCurrentInmateList(), PageType);
+                                Settings.LastLocalUpdateDate_Current = lastUploaddate;
+                            }
+                            break;
+
+
+                        case ePageType.Arrest:
+                            if (Settings.LastLocalUpdateDate_Arrest != lastUploaddate)
+                            {
+                                inmateData.UpsertInmate(await WebApi.GetRecentArrestList(), PageType);
+                                Settings.LastLocalUpdateDate_Arrest = lastUploaddate;
+                            }
+                            break;
+
+                        case ePageType.Release:
+                            if (Settings.LastLocalUpdateDate_Release != lastUploaddate)
+                            {
+                                inmateData.UpsertInmate(await WebApi.GetRecentReleasesInmateList(), PageType);
+                                Settings.LastLocalUpdateDate_Release = lastUploaddate;
+                            }
+                            break;
+
+                        default:
                             inmateData.UpsertInmate(await WebApi.GetCurrentInmateList(), PageType);
                             Settings.LastLocalUpdateDate_Current = lastUploaddate;
-                        }
-                        break;
+                            break;
+                    }
 
-
-                    case ePageType.Arrest:
-                        if (Settings.LastLocalUpdateDate_Arrest != lastUploaddate)
-                        {
-                            inmateData.UpsertInmate(await WebApi.GetRecentArrestList(), PageType);
-                            Settings.LastLocalUpdateDate_Arrest = lastUploaddate;
-                        }
-                        break;
-
-                    case ePageType.Release:
-                        if (Settings.LastLocalUpdateDate_Release != lastUploaddate)
-                        {
-                            inmateData.UpsertInmate(await WebApi.GetRecentReleasesInmateList(), PageType);
-                            Settings.LastLocalUpdateDate_Release = lastUploaddate;
-                        }
-                        break;
-
-                    default:
-                        inmateData.UpsertInmate(await WebApi.GetCurrentInmateList(), PageType);
-                        Settings.LastLocalUpdateDate_Current = lastUploaddate;
-                        break;
+                    InmateList = inmateData.GetAll(PageType);
+                    _UnFilteredInmateList = InmateList;
+                    // An exception from the web calls skips this; the catch below clears it instead.
+                    IsRefreshing = false;
                 }
-
-                InmateList = inmateData.GetAll(PageType);
-                // IsRefreshing is cleared only on these paths. An exception from the web calls
-                // leaves the pull-to-refresh indicator spinning.
-                IsRefreshing = false;
+                else
+                {
+                    InmateList = inmateData.GetAll(PageType);
+                    _UnFilteredInmateList = InmateList;
+                    IsRefreshing = false;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                InmateList = inmateData.GetAll(PageType);
                 IsRefreshing = false;
+                await DisplayMessageAsync("Information", ex.Message, "OK");
             }
 
             SetPageTitle();
@@ -242,10 +252,10 @@ namespace InmateRoster.ViewModels
         }
         
         /// <summary>
-        /// The first non-empty filter saves the full list. Every later filter is applied to that
-        /// saved list, not to the narrowed one. An empty filter puts the full list back and lets
-        /// the next filter save a new one. Matching is a substring test that ignores case, and a
-        /// null sFilter throws.
+        /// The first non-empty filter saves the full list, as a load or refresh does. Every later
+        /// filter is applied to that saved list, not to the narrowed one. An empty filter puts the
+        /// full list back and lets the next filter save a new one. Matching is a substring test
+        /// that ignores case, and a null sFilter throws.
         /// </summary>
         public void FilterList(string sFilter)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -85,6 +86,12 @@ namespace InmateRoster.Tests
                 Assert.StartsWith("== Inmates In-Jail (1) ==", roster);
                 Assert.Contains("Dunn, Kim", roster);
             }
+            File.Delete(Path.Combine(DataDir, "InmateRosterDB"));
+            using (var phone = Start())
+            {
+                Assert.StartsWith("== Inmates In-Jail (1) ==", phone.Screen);
+                Assert.Contains("Beta Parish Jail", phone.Screen);
+            }
         }
 
         [Fact]
@@ -109,9 +116,12 @@ namespace InmateRoster.Tests
             Assert.Contains("Adams, Zoe", found);
             Assert.DoesNotContain("Brown, Al", found);
             Assert.DoesNotContain("Adams", phone.Send("type nobody"));
+            _Service.Edit(data => data.Replace("\"Brown, Al\"", "\"Brown, Alan\""));
+            phone.Send("pull");
             var all = phone.Send("type");
             Assert.Contains("Adams, Zoe", all);
             Assert.Contains("Brown, Al", all);
+            Assert.Contains("Brown, Alan", all);
         }
 
         [Fact]
@@ -172,6 +182,7 @@ namespace InmateRoster.Tests
             using var phone = Start();
             phone.Tap("Alpha County Jail");
             _Service.Edit(data => data.Replace("\"alpha\"", "\"alpha2\""));
+            Assert.Contains("[alert] Information: The agency login was not accepted.", phone.Send("pull"));
             phone.Send("menu");
             Assert.Contains("[alert] Information: The agency login was not accepted.", phone.Tap("24-hours Arrests"));
         }

@@ -32,6 +32,7 @@ namespace InmateRoster.ViewModels
         bool _isChargesLoaded;
         bool _isBondsLoaded;
         bool _isPBRLoaded;
+        readonly object _FlagLock = new object();
 
         private bool _IsBusy;
         private List<Inmate> _InmateList;
@@ -111,7 +112,9 @@ namespace InmateRoster.ViewModels
                 else
                 {
                     // This outer task only starts the five downloads and does not wait for them.
-                    // Any order of completion is possible.
+                    // Any order of completion is possible. Each works on the inmate shown now, so a
+                    // move to another inmate meanwhile cannot file its results under that one.
+                    var inmate = InmateDetail;
                     Task.Run(async () =>
                     {
                         if (!IsBusy)
@@ -127,13 +130,13 @@ namespace InmateRoster.ViewModels
                         {
                             try
                             {
-                                var gr = await WebApi.GetPhoto(InmateDetail.ImageID);
+                                var gr = await WebApi.GetPhoto(inmate.ImageID);
                                 if (gr != null)
                                 {
                                     // Stored before it is shown, so a cache read of the other
                                     // downloads cannot clear the photo after it is set.
                                     new InmateDetailData().UpsertInmatePhoto(gr);
-                                    InmateDetail.ImageBlob = gr.ImageBlob;
+                                    inmate.ImageBlob = gr.ImageBlob;
                                 }
                             }
                             catch (Exception)
@@ -151,8 +154,8 @@ namespace InmateRoster.ViewModels
                             {
                                 // The property is set from a worker thread and raises its change
                                 // notification there.
-                                inmateCharges = await WebApi.GetChargesByInmateID(InmateDetail.InmateID);
-                                new InmateDetailData().UpsertInmateCharges(inmateCharges, InmateDetail.InmateID);
+                                inmateCharges = await WebApi.GetChargesByInmateID(inmate.InmateID);
+                                new InmateDetailData().UpsertInmateCharges(inmateCharges, inmate.InmateID);
                                 _isChargesLoaded = true;
                             }
                             catch (Exception)
@@ -161,7 +164,7 @@ namespace InmateRoster.ViewModels
                             }
                             finally
                             {
-                                SendMessage();
+                                SendMessage(inmate);
                             }
                         });
 
@@ -169,8 +172,8 @@ namespace InmateRoster.ViewModels
                         {
                             try
                             {
-                                inmateCourts = await WebApi.GetCourtDatesByInmateID(InmateDetail.InmateID);
-                                new InmateDetailData().UpsertInmateCourts(inmateCourts, InmateDetail.InmateID);
+                                inmateCourts = await WebApi.GetCourtDatesByInmateID(inmate.InmateID);
+                                new InmateDetailData().UpsertInmateCourts(inmateCourts, inmate.InmateID);
                                 _isCourtLoaded = true;
                             }
                             catch (Exception)
@@ -179,7 +182,7 @@ namespace InmateRoster.ViewModels
                             }
                             finally
                             {
-                                SendMessage();
+                                SendMessage(inmate);
                             }
                         });
 
@@ -187,8 +190,8 @@ namespace InmateRoster.ViewModels
                         {
                             try
                             {
-                                inmateBonds = await WebApi.GetBondsByInmateID(InmateDetail.InmateID);
-                                new InmateDetailData().UpsertInmateBonds(inmateBonds, InmateDetail.InmateID);
+                                inmateBonds = await WebApi.GetBondsByInmateID(inmate.InmateID);
+                                new InmateDetailData().UpsertInmateBonds(inmateBonds, inmate.InmateID);
                                 _isBondsLoaded = true;
                             }
                             catch (Exception)
@@ -197,7 +200,7 @@ namespace InmateRoster.ViewModels
                             }
                             finally
                             {
-                                SendMessage();
+                                SendMessage(inmate);
                             }
                         });
 
@@ -205,8 +208,8 @@ namespace InmateRoster.ViewModels
                         {
                             try
                             {
-                                inmatePBRs = await WebApi.GetPBRByInmateID(InmateDetail.InmateID);
-                                new InmateDetailData().UpsertInmatePBR(inmatePBRs, InmateDetail.InmateID);
+                                inmatePBRs = await WebApi.GetPBRByInmateID(inmate.InmateID);
+                                new InmateDetailData().UpsertInmatePBR(inmatePBRs, inmate.InmateID);
                                 _isPBRLoaded = true;
                             }
                             catch (Exception)
@@ -215,7 +218,7 @@ namespace InmateRoster.ViewModels
                             }
                             finally
                             {
-                                SendMessage();
+                                SendMessage(inmate);
                             }
                         });
                     });
@@ -245,42 +248,45 @@ namespace InmateRoster.ViewModels
 
         /// <summary>
         /// Called by each of the four downloads when it finishes. Only the call that sees all four
-        /// flags set goes on to refresh the view. The flags are read and cleared without a lock, so
-        /// two downloads finishing together could both pass the check.
+        /// flags set goes on to refresh the view. The flags are read and cleared under a lock, so
+        /// of two downloads finishing together only one passes the check.
         /// </summary>
-        void SendMessage()
+        void SendMessage(Inmate inmate)
         {
-
-            if (_isChargesLoaded
-                && _isCourtLoaded
-                && _isBondsLoaded
-                && _isPBRLoaded
-                )
+            lock (_FlagLock)
             {
-                try
-                {
-                    //Reset the value
-                    _isChargesLoaded = false;
-                    _isCourtLoaded = false;
-                    _isBondsLoaded = false;
-                    _isPBRLoaded = false;
 
-                    // The view is filled from the cache, not from the download results. The cache
-                    // holds what the upserts just saved, plus older rows for any download that
-                    // failed.
-                    GetDataFromLocalCache();
-                    // Marks the inmate as downloaded even if some downloads failed. Later opens
-                    // then read only the cache until a refresh is made.
-                    InmateDetail.IsinmateDetailDownloaded = true;
-                    InmateData td = new InmateData();
-                    td.UpdateInmate(InmateDetail);
-                    MessagingCenter.Instance.Send(this, "InitialiseDetailCardData");
-                }
-                finally
+                if (_isChargesLoaded
+                    && _isCourtLoaded
+                    && _isBondsLoaded
+                    && _isPBRLoaded
+                    )
                 {
-                    // This releases the busy state set by RefreshCommandExecute, so later
-                    // refreshes are no longer ignored.
-                    IsBusy = false;
+                    try
+                    {
+                        //Reset the value
+                        _isChargesLoaded = false;
+                        _isCourtLoaded = false;
+                        _isBondsLoaded = false;
+                        _isPBRLoaded = false;
+
+                        // The view is filled from the cache, not from the download results. The cache
+                        // holds what the upserts just saved, plus older rows for any download that
+                        // failed.
+                        GetDataFromLocalCache();
+                        // Marks the inmate as downloaded even if some downloads failed. Later opens
+                        // then read only the cache until a refresh is made.
+                        inmate.IsinmateDetailDownloaded = true;
+                        InmateData td = new InmateData();
+                        td.UpdateInmate(inmate);
+                        MessagingCenter.Instance.Send(this, "InitialiseDetailCardData");
+                    }
+                    finally
+                    {
+                        // This releases the busy state set by RefreshCommandExecute, so later
+                        // refreshes are no longer ignored.
+                        IsBusy = false;
+                    }
                 }
             }
         }

@@ -47,8 +47,9 @@ namespace InmateRoster.CustomControl
                 {
                     bool shouldInvalidateMeasure = false;
                     // A change in width is noted before any request is rewritten, so a remeasure
-                    // and reload only happen when the layout width has moved.
-                    if (WidthRequest != Width)
+                    // and reload only happen when the layout width has moved from the one the
+                    // width request was made for.
+                    if (WidthRequest != Width - (CustomWidth))
                     {
                         shouldInvalidateMeasure = true;
                     }

@@ -125,6 +125,7 @@ namespace InmateRoster.ViewModels
             {
                 IsBusy = false;
                 var msg = ex.Message;                
+                await DisplayMessageAsync("Error", msg, "OK");
             }
             finally
             {

@@ -84,6 +84,7 @@ namespace InmateRoster.ViewModels
             catch (Exception ex)
             {
                 var msg = ex.Message;
+                await DisplayMessageAsync("Error", msg, "OK");
             }
         }
 
@@ -137,16 +138,14 @@ namespace InmateRoster.ViewModels
                         // real position on the equator or prime meridian counts as unknown.
                         if (_location.Lat != 0 && _location.Lon != 0)
                         {
-                            // Writes the field directly rather than the property, so no change
-                            // notification goes out for the distance flag.
-                            _IsDistanceVisible = true;
+                            IsDistanceVisible = true;
                             // Assigning a new list, rather than changing the old one, is what
                             // raises the change notification for the bound view.
                             Agencylist = _AgencyList.OrderBy(o => o.Distance).ToList();
                         }
                         else
                         {
-                            _IsDistanceVisible = false;
+                            IsDistanceVisible = false;
                             Agencylist = _AgencyList.OrderBy(o => o.CustomerName).ToList();
                         }
                     }
@@ -184,12 +183,12 @@ namespace InmateRoster.ViewModels
 
                         if (_location.Lat != 0 && _location.Lon != 0)
                         {
-                            _IsDistanceVisible = true;
+                            IsDistanceVisible = true;
                             Agencylist = _New_AgencyList.OrderBy(o => o.Distance).ToList();
                         }
                         else
                         {
-                            _IsDistanceVisible = false;
+                            IsDistanceVisible = false;
                             Agencylist = _New_AgencyList.OrderBy(o => o.CustomerName).ToList();
                         }
 

@@ -11,7 +11,6 @@ namespace InmateRoster.DataAccessLayer
     /// </summary>
     public class InmateDetailData
     {
-        private Dictionary<int, string> test = new Dictionary<int, string>();
         public InmateDetailData()
         {
         }
@@ -159,7 +158,6 @@ namespace InmateRoster.DataAccessLayer
         /// </summary>
         public void UpsertInmatePhoto(InmatePhoto inmatePhotos)
         {
-            test[1] = "R";
             if (inmatePhotos != null)
             {
                 if (DBAccess.Instance.GetRecords<InmatePhoto>(c => inmatePhotos.ImageID == c.ImageID).Any())

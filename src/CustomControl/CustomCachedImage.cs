@@ -49,7 +49,7 @@ namespace InmateRoster.CustomControl
                     // A change in width is noted before any request is rewritten, so a remeasure
                     // and reload only happen when the layout width has moved from the one the
                     // width request was made for.
-                    if (WidthRequest != Width - (CustomWidth))
+                    if (WidthRequest != Width - CustomWidth)
                     {
                         shouldInvalidateMeasure = true;
                     }
@@ -62,11 +62,11 @@ namespace InmateRoster.CustomControl
                             // Scale factor from original to laid-out width. For example, a
                             // 300-wide view showing a 1000x1500 image gives 0.3, so the height
                             // becomes 450.
-                            var ratio1 = Width / e.ImageInformation.OriginalWidth;
+                            var ratio = Width / e.ImageInformation.OriginalWidth;
                             // The requested width is reduced by CustomWidth, while the height
                             // still follows the full-width ratio.
-                            WidthRequest = Width - (CustomWidth);
-                            HeightRequest = e.ImageInformation.OriginalHeight * ratio1;
+                            WidthRequest = Width - CustomWidth;
+                            HeightRequest = e.ImageInformation.OriginalHeight * ratio;
                             if (shouldInvalidateMeasure)
                             {
                                 InvalidateMeasure();

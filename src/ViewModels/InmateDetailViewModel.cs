@@ -130,13 +130,13 @@ namespace InmateRoster.ViewModels
                         {
                             try
                             {
-                                var gr = await WebApi.GetPhoto(inmate.ImageID);
-                                if (gr != null)
+                                var photo = await WebApi.GetPhoto(inmate.ImageID);
+                                if (photo != null)
                                 {
                                     // Stored before it is shown, so a cache read of the other
                                     // downloads cannot clear the photo after it is set.
-                                    new InmateDetailData().UpsertInmatePhoto(gr);
-                                    inmate.ImageBlob = gr.ImageBlob;
+                                    new InmateDetailData().UpsertInmatePhoto(photo);
+                                    inmate.ImageBlob = photo.ImageBlob;
                                 }
                             }
                             catch (Exception)
@@ -277,8 +277,8 @@ namespace InmateRoster.ViewModels
                         // Marks the inmate as downloaded even if some downloads failed. Later opens
                         // then read only the cache until a refresh is made.
                         inmate.IsinmateDetailDownloaded = true;
-                        InmateData td = new InmateData();
-                        td.UpdateInmate(inmate);
+                        InmateData inmateData = new InmateData();
+                        inmateData.UpdateInmate(inmate);
                         MessagingCenter.Instance.Send(this, "InitialiseDetailCardData");
                     }
                     finally
@@ -355,7 +355,7 @@ namespace InmateRoster.ViewModels
                         case Common.eMove.Next:
                             if (InmateList.Count - 1 == index)
                             {
-                                InmateDetail = InmateList.ToList().First();
+                                InmateDetail = InmateList.First();
                             }
                             else
                             {
@@ -366,7 +366,7 @@ namespace InmateRoster.ViewModels
                         case Common.eMove.Previous:
                             if (index == 0)
                             {
-                                InmateDetail = InmateList.ToList().Last();
+                                InmateDetail = InmateList.Last();
                             }
                             else
                             {

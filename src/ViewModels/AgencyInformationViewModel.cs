@@ -124,8 +124,7 @@ namespace InmateRoster.ViewModels
             catch (Exception ex)
             {
                 IsBusy = false;
-                var msg = ex.Message;                
-                await DisplayMessageAsync("Error", msg, "OK");
+                await DisplayMessageAsync("Error", ex.Message, "OK");
             }
             finally
             {

@@ -83,8 +83,7 @@ namespace InmateRoster.ViewModels
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                await DisplayMessageAsync("Error", msg, "OK");
+                await DisplayMessageAsync("Error", ex.Message, "OK");
             }
         }
 

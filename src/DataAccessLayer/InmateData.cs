@@ -13,20 +13,16 @@ namespace InmateRoster.DataAccessLayer
         {
             if (inmates != null && inmates.Count > 0)
             {
-                var ids = new List<int>();
                 switch (pageType)
                 {
                     case ePageType.Current:
-                        ids = inmates.Select(s => s.InmateID).ToList();
-                        DBAccess.Instance.Delete<Inmate>(i => (int)i.Inmatetype == (int)ePageType.Current);
+                        DBAccess.Instance.Delete<Inmate>(i => i.Inmatetype == ePageType.Current);
                         break;
                     case ePageType.Arrest:
-                        ids = inmates.Select(s => s.InmateID).ToList();
-                        DBAccess.Instance.Delete<Inmate>(i => (int)i.Inmatetype == (int)ePageType.Arrest);
+                        DBAccess.Instance.Delete<Inmate>(i => i.Inmatetype == ePageType.Arrest);
                         break;
                     case ePageType.Release:
-                        ids = inmates.Select(s => s.InmateID).ToList();
-                        DBAccess.Instance.Delete<Inmate>(i => (int)i.Inmatetype == (int)ePageType.Release);
+                        DBAccess.Instance.Delete<Inmate>(i => i.Inmatetype == ePageType.Release);
                         break;
                 }
                 inmates.ForEach(i =>
@@ -61,11 +57,11 @@ namespace InmateRoster.DataAccessLayer
 
             switch (PageType)
             {
-                case ePageType.Current: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && (int)i.Inmatetype == (int)PageType).OrderByDescending(o => o.ArrestDate).ToList();
+                case ePageType.Current: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && i.Inmatetype == PageType).OrderByDescending(o => o.ArrestDate).ToList();
                     break;
-                case ePageType.Arrest: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && (int)i.Inmatetype == (int)PageType).OrderByDescending(o => o.ArrestDate).ToList();
+                case ePageType.Arrest: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && i.Inmatetype == PageType).OrderByDescending(o => o.ArrestDate).ToList();
                     break;
-                case ePageType.Release: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && (int)i.Inmatetype == (int)PageType).OrderByDescending(o => o.ReleaseDate).ToList();
+                case ePageType.Release: inmates = DBAccess.Instance.GetRecords<Inmate>(i => i.AgencyName == Helpers.Settings.SelectedAgency && i.Inmatetype == PageType).OrderByDescending(o => o.ReleaseDate).ToList();
                     break;
             }
             return inmates;
